@@ -1,4 +1,3 @@
-using Aspose.Pdf.Operators;
 using System;
 using System.Text.RegularExpressions;
 
