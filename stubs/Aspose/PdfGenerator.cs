@@ -87,7 +87,7 @@ namespace Aspose.Pdf.Generator
         {
             foreach (string line in text.Replace("\r", "").Replace("\t", "    ").Split('\n'))
             {
-                string rest = line;
+                string rest = Writable(line);
                 do
                 {
                     int length = Fit(rest);
@@ -104,6 +104,25 @@ namespace Aspose.Pdf.Generator
                 }
                 while (rest.Length > 0);
             }
+        }
+
+        /// <summary>
+        /// The text with '?' for each character that the font has not.
+        /// </summary>
+        private string Writable(string text)
+        {
+            return new string(text.Select(c =>
+            {
+                try
+                {
+                    page.MeasureText(c.ToString(), FontSize, new PdfPoint(0, 0), font);
+                    return c;
+                }
+                catch (InvalidOperationException)
+                {
+                    return '?';
+                }
+            }).ToArray());
         }
 
         /// <summary>
