@@ -244,7 +244,7 @@ namespace msDorralioRender
                 if (renderinfo == null)
                 {
                     string outputfolder = OutputDirectory.TrimEnd('\\');
-                    renderinfo = new RenderInfoItem { OutputFileName = outputfolder + "\\" + jobfilename, ResultCde = "-100", ResultDesc = "Critical Error:" + eX.Message };
+                    renderinfo = new RenderInfoItem { OutputFileName = outputfolder + "\\" + Path.GetFileName(jobfilename), ResultCde = "-100", ResultDesc = "Critical Error:" + eX.Message };
                     Logger.Info(renderinfo.ResultDesc, "DoWork");
                 }
                 else

@@ -80,5 +80,17 @@ namespace msDorralioRender.Tests
             Assert.Equal("-1", missing.ResultCde);
             Assert.False(File.Exists(Out("b.pdf")));
         }
+
+        [Fact]
+        public void UnreadableTicketGetsACriticalErrorResult()
+        {
+            File.WriteAllText(In("job.xml"), "<x/>");
+
+            Helpers.Run(folder, In("job.xml"));
+
+            RenderInfoItem result = Helpers.Result(Out("job.xml"));
+            Assert.Equal("-100", result.ResultCde);
+            Assert.StartsWith("Critical Error:", result.ResultDesc);
+        }
     }
 }
