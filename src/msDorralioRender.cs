@@ -506,6 +506,7 @@ namespace msDorralioRender
 
                 FileUtility.cleanuptempfiles(TempFolderforAdjustment);
 
+                ObserveFolder(watchfolder);
 
                 StartTimer();
                 Logger.Info("Service Started.", ServiceName);
@@ -519,6 +520,7 @@ namespace msDorralioRender
         protected override void OnStop()
         {
             StopTimer();
+            ObserveFolderStop();
             Logger.Info("Service Stopped.", ServiceName);
 
             string watchfolder = InputDirectory;
