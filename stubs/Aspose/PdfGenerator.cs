@@ -91,14 +91,15 @@ namespace Aspose.Pdf.Generator
                 do
                 {
                     int length = Fit(rest);
+                    string part = rest.Substring(0, length).TrimEnd();
                     if (y - LineHeight < PageSetup.Margin.Bottom)
                     {
                         NewPage();
                     }
                     y -= LineHeight;
-                    if (rest.Substring(0, length).Trim().Length > 0)
+                    if (part.Length > 0)
                     {
-                        page.AddText(rest.Substring(0, length).TrimEnd(), FontSize, new PdfPoint(PageSetup.Margin.Left, y), font);
+                        page.AddText(part, FontSize, new PdfPoint(PageSetup.Margin.Left, y), font);
                     }
                     rest = rest.Substring(length).TrimStart();
                 }

@@ -77,40 +77,20 @@ namespace msDorralioRender.Tests
             Assert.Equal(2, Convert(tiff, SupportedApp.Imaging).Length);
         }
 
-        [Fact]
-        public void WordGivesItsParagraphs()
+        [Theory]
+        [InlineData("a.docx", SupportedApp.Wordx, "word/document.xml", "Dear reader Regards",
+            "<w:document xmlns:w='urn:w'><w:body><w:p><w:r><w:t>Dear</w:t></w:r><w:r><w:t> reader</w:t></w:r></w:p><w:p><w:r><w:t>Regards</w:t></w:r></w:p></w:body></w:document>")]
+        [InlineData("a.xlsx", SupportedApp.Excelx, "xl/sharedStrings.xml", "Revenue Q1total",
+            "<sst xmlns='urn:x'><si><t>Revenue</t></si><si><r><t>Q1</t></r><r><t>total</t></r></si></sst>")]
+        [InlineData("a.pptx", SupportedApp.Powerpoint, "ppt/slides/slide1.xml", "Quarterly plan",
+            "<p:sld xmlns:p='urn:p' xmlns:a='urn:a'><a:p><a:r><a:t>Quarterly plan</a:t></a:r></a:p></p:sld>")]
+        [InlineData("a.vsdx", SupportedApp.Visio, "visio/pages/page1.xml", "Start Stop",
+            "<PageContents xmlns='urn:v'><Shapes><Shape><Text>Start</Text></Shape><Shape><Text>Stop</Text></Shape></Shapes></PageContents>")]
+        public void OfficeDocumentGivesItsText(string name, SupportedApp app, string part, string text, string xml)
         {
-            string docx = Helpers.Zip(Path.Combine(folder, "a.docx"), "word/document.xml",
-                "<w:document xmlns:w='urn:w'><w:body><w:p><w:r><w:t>Dear</w:t></w:r><w:r><w:t> reader</w:t></w:r></w:p><w:p><w:r><w:t>Regards</w:t></w:r></w:p></w:body></w:document>");
+            string input = Helpers.Zip(Path.Combine(folder, name), part, xml);
 
-            Assert.Equal("Dear reader Regards", Convert(docx, SupportedApp.Wordx).Single());
-        }
-
-        [Fact]
-        public void ExcelGivesItsStrings()
-        {
-            string xlsx = Helpers.Zip(Path.Combine(folder, "a.xlsx"), "xl/sharedStrings.xml",
-                "<sst xmlns='urn:x'><si><t>Revenue</t></si><si><r><t>Q1</t></r><r><t>total</t></r></si></sst>");
-
-            Assert.Equal("Revenue Q1total", Convert(xlsx, SupportedApp.Excelx).Single());
-        }
-
-        [Fact]
-        public void PowerpointGivesItsSlides()
-        {
-            string pptx = Helpers.Zip(Path.Combine(folder, "a.pptx"), "ppt/slides/slide1.xml",
-                "<p:sld xmlns:p='urn:p' xmlns:a='urn:a'><a:p><a:r><a:t>Quarterly plan</a:t></a:r></a:p></p:sld>");
-
-            Assert.Equal("Quarterly plan", Convert(pptx, SupportedApp.Powerpoint).Single());
-        }
-
-        [Fact]
-        public void VisioGivesItsShapesText()
-        {
-            string vsdx = Helpers.Zip(Path.Combine(folder, "a.vsdx"), "visio/pages/page1.xml",
-                "<PageContents xmlns='urn:v'><Shapes><Shape><Text>Start</Text></Shape><Shape><Text>Stop</Text></Shape></Shapes></PageContents>");
-
-            Assert.Equal("Start Stop", Convert(vsdx, SupportedApp.Visio).Single());
+            Assert.Equal(text, Convert(input, app).Single());
         }
     }
 }
