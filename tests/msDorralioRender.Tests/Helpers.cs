@@ -69,11 +69,6 @@ namespace msDorralioRender.Tests
             Assert.True(done.WaitOne(60000));
         }
 
-        public static RenderInfoItem Result(string path)
-        {
-            return FileUtility.determinerenderinfo(path);
-        }
-
         /// <summary>
         /// The words of each page of a PDF.
         /// </summary>

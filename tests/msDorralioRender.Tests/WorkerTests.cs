@@ -28,7 +28,7 @@ namespace msDorralioRender.Tests
         {
             ticket.Save(In(job));
             Helpers.Run(folder, In(job));
-            return Helpers.Result(Out(job));
+            return FileUtility.determinerenderinfo(Out(job));
         }
 
         [Fact]
@@ -88,7 +88,7 @@ namespace msDorralioRender.Tests
 
             Helpers.Run(folder, In("job.xml"));
 
-            RenderInfoItem result = Helpers.Result(Out("job.xml"));
+            RenderInfoItem result = FileUtility.determinerenderinfo(Out("job.xml"));
             Assert.Equal("-100", result.ResultCde);
             Assert.StartsWith("Critical Error:", result.ResultDesc);
         }
