@@ -304,12 +304,11 @@ namespace msDorralioRender
                     Aspose.Pdf.Generator.Section section = pdf.Sections.Add ();
                     StreamReader reader = File.OpenText ( incomingfullpath );
                     Aspose.Pdf.Generator.Text text = new Aspose.Pdf.Generator.Text ( section , reader.ReadToEnd () );
+                    reader.Close ();
                     text.IsHtmlTagSupported = true;
                     section.Paragraphs.Add ( text );
                     pdf.HtmlInfo.ImgUrl = outputdirectory;
                     pdf.Save ( outgoingfullpath );
-                    // The reader closes only after a successful save; an exception leaves it open.
-                    reader.Close ();
                 }
             }
             catch ( Exception ex )
@@ -326,6 +325,7 @@ namespace msDorralioRender
                 Aspose.Pdf.Generator.Pdf pdf = new Aspose.Pdf.Generator.Pdf ();
                 Aspose.Pdf.Generator.Section section = pdf.Sections.Add ();
                 Aspose.Pdf.Generator.Text text = new Aspose.Pdf.Generator.Text ( reader.ReadToEnd () );
+                reader.Close ();
                 section.Paragraphs.Add ( text );
                 pdf.Save ( outgoingfullpath );
             }
@@ -368,6 +368,7 @@ namespace msDorralioRender
                 FileStream fstr = File.OpenRead ( filenametif );
                 byte[] b = new byte[fstr.Length];
                 fstr.Read ( b , 0 , b.Length );
+                fstr.Close ();
                 MemoryStream stream = new MemoryStream ( b );
                 Aspose.Pdf.Generator.Image image = new Aspose.Pdf.Generator.Image ( section );
                 image.ImageInfo.ImageFileType = Aspose.Pdf.Generator.ImageFileType.Tiff;
@@ -376,7 +377,6 @@ namespace msDorralioRender
                 image.ImageInfo.ImageStream = stream;
                 section.Paragraphs.Add ( image );
                 pdf.Save ( filenamepdf );
-                fstr.Close ();
             }
             catch ( Exception ex )
             {
@@ -544,11 +544,12 @@ namespace msDorralioRender
         public static bool Pdf2Tiff( string inputPdf , string outgoingTIFFfullpath , PageInfo pgInfo )
         {
             bool success = true;
+            PdfConverter converter = null;
             try
             {
                 if ( File.Exists ( inputPdf ) )
                 {
-                    PdfConverter converter = new PdfConverter ();
+                    converter = new PdfConverter ();
                     Resolution resolur = new Resolution ( pgInfo.ResolutionHorizontal , pgInfo.ResolutionVertical );
                     converter.Resolution = resolur;
                     converter.BindPdf ( inputPdf );
@@ -605,6 +606,10 @@ namespace msDorralioRender
             catch ( Exception ex )
             {
                 success = false;
+                if ( converter != null )
+                {
+                    converter.Close ();
+                }
                 throw ex;
             }
             return success;

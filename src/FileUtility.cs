@@ -524,7 +524,7 @@ namespace msDorralioRender
                     File.Delete ( sourcetif );
                     // Clears the target's name first, since renamefile will not overwrite.
                     FileUtility.cleanupfiles ( targettif );
-                    FileUtility.renamefile ( newsource , targettif );
+                    success = FileUtility.renamefile ( newsource , targettif );
                 }
             }
             catch ( Exception )

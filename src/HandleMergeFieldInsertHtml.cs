@@ -19,6 +19,8 @@ namespace msDorralioRender
                 // The field value must be a string of HTML; a non-string value makes the cast
                 // throw.
                 builder.InsertHtml ( (string)e.FieldValue );
+                // The HTML is in already, so the merge itself inserts no text.
+                e.Text = "";
             }
         }
 

@@ -307,9 +307,12 @@ namespace msDorralioRender
                 }
                 // Reading through a byte array avoids the file lock that Image.FromFile would keep
                 // on the source.
-                Bitmap bm = resizeImage(SysImage.FromStream(new MemoryStream(File.ReadAllBytes(strImageFile))), pgInfo);
-                ms = new MemoryStream();
-                bm.Save(ms, imgFormat);
+                using (SysImage source = SysImage.FromStream(new MemoryStream(File.ReadAllBytes(strImageFile))))
+                using (Bitmap bm = resizeImage(source, pgInfo))
+                {
+                    ms = new MemoryStream();
+                    bm.Save(ms, imgFormat);
+                }
             }
             catch (Exception eX)
             {
@@ -330,6 +333,7 @@ namespace msDorralioRender
             //register safe-guard to get the previous resolution setting 
             int resHorRef = pgInfo.ResolutionHorizontal;
             int resVerRef = pgInfo.ResolutionVertical;
+            Bitmap pages = null;
             try
             {
                 System.Drawing.Imaging.Encoder enc = System.Drawing.Imaging.Encoder.SaveFlag;
@@ -339,7 +343,6 @@ namespace msDorralioRender
                 // FrameDimensionPage passed to SaveAdd on that same first bitmap.
                 ep.Param[0] = new EncoderParameter(enc, (long)EncoderValue.MultiFrame);
                 ep.Param[1] = new EncoderParameter(System.Drawing.Imaging.Encoder.Compression, (long)compressEncoder);
-                Bitmap pages = null;
 
                 int frame = 0;
                 ImageCodecInfo info = GetEncoderInfo("image/tiff");
@@ -349,7 +352,11 @@ namespace msDorralioRender
                     Heartbeat.pulse(heartbeatfilename);
                     if (frame == 0)
                     {
-                        Bitmap bm = resizeImageTif(SysImage.FromStream(new MemoryStream(File.ReadAllBytes(imageFile))), pgInfo);
+                        Bitmap bm;
+                        using (SysImage source = SysImage.FromStream(new MemoryStream(File.ReadAllBytes(imageFile))))
+                        {
+                            bm = resizeImageTif(source, pgInfo);
+                        }
                         //resume the resoltion settings for the saveAdd page(as each image job will have the same output job ticket
                         bm.SetResolution(resHorRef, resVerRef);
                         pages = bm;
@@ -361,7 +368,11 @@ namespace msDorralioRender
                     {
                         // Save the other frames.
                         ep.Param[0] = new EncoderParameter(enc, (long)EncoderValue.FrameDimensionPage);
-                        Bitmap bm = resizeImageTif(SysImage.FromStream(new MemoryStream(File.ReadAllBytes(imageFile))), pgInfo);
+                        Bitmap bm;
+                        using (SysImage source = SysImage.FromStream(new MemoryStream(File.ReadAllBytes(imageFile))))
+                        {
+                            bm = resizeImageTif(source, pgInfo);
+                        }
                         //resume the resoltion settings for the saveAdd page(as each image job will have the same output job ticket
                         bm.SetResolution(resHorRef, resVerRef);
 
@@ -384,6 +395,13 @@ namespace msDorralioRender
             catch (Exception eX)
             {
                 throw eX;
+            }
+            finally
+            {
+                if (pages != null)
+                {
+                    pages.Dispose();
+                }
             }
         }
         /// <summary>

@@ -50,6 +50,9 @@ namespace msDorralioRender
                         tempresultfile += ".tmp";
                         renderinfo.Save(tempresultfile);
                         FileUtility.DeleteFile(workingfile);
+                        // A result from an earlier run of the same ticket gives way, since
+                        // renamefile will not overwrite.
+                        FileUtility.DeleteFile(resultfile);
                         FileUtility.renamefile(tempresultfile, resultfile);
                     }
                 }
@@ -166,7 +169,10 @@ namespace msDorralioRender
                     {
                         Heartbeat.pulse(heartbeatfilename);
                         AsposeUtility.ConvertDocument2Tiff(pdfname, SupportedApp.Adobe, tempfilename, renderinfo);
-                        FileUtility.AdjustTiff(tempfilename, renderinfo.OutputFileName, renderinfo.Page, heartbeatfilename);
+                        if (!FileUtility.AdjustTiff(tempfilename, renderinfo.OutputFileName, renderinfo.Page, heartbeatfilename))
+                        {
+                            throw new IOException("Could not write the TIFF " + renderinfo.OutputFileName);
+                        }
                     }
                 }
                 catch (Exception eX)
@@ -222,7 +228,10 @@ namespace msDorralioRender
                         if (MyExtensions.isTargetPdf(renderinfo.Target))
                         {
                             FileUtility.cleanupfiles(renderinfo.OutputFileName);
-                            FileUtility.renamefile(pdfname, renderinfo.OutputFileName);
+                            if (!FileUtility.renamefile(pdfname, renderinfo.OutputFileName))
+                            {
+                                throw new IOException("Could not write the PDF " + renderinfo.OutputFileName);
+                            }
                         }
                         else if (MyExtensions.isTargetTif(renderinfo.Target))
                         {
@@ -253,9 +262,15 @@ namespace msDorralioRender
                     renderinfo.ResultDesc = "Could not convert:" + eX.ToString();
                     Logger.Info(renderinfo.ResultDesc, "DoWork");
                 }
-                // This can throw again, for example when the output folder is missing; the finally
-                // block still runs but the exception leaves the worker.
-                SaveResultXml(jobfilename, workingfile, renderinfo);
+                // This can throw again, for example when the output folder is missing; SaveResultXml
+                // has logged it, and it must not leave the thread-pool thread.
+                try
+                {
+                    SaveResultXml(jobfilename, workingfile, renderinfo);
+                }
+                catch (Exception)
+                {
+                }
             }
             finally
             {

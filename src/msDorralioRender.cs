@@ -25,6 +25,10 @@ namespace msDorralioRender
         private string outputdirectory = "";
         private Dictionary<string, string> supportedapps = new Dictionary<string, string>();
         private System.Timers.Timer myTimer;
+        // Overlapping ticks take turns dispatching, so the free-slot check and the count agree.
+        private readonly object dispatchlock = new object();
+        // False while the service is stopped or paused, so a scan in progress leaves the timer off.
+        private volatile bool running;
         private string fileExtensionFilter = "";
         /// <summary>
         /// Default polling interval in milliseconds, used when "timeoutinmilisec" is missing,
@@ -349,7 +353,10 @@ namespace msDorralioRender
             if (filesToProcess != null)
             {
                 long maximumnumberofthreadsallowed = maxThreadCount;
-                processjobs(filesToProcess, maximumnumberofthreadsallowed);
+                lock (dispatchlock)
+                {
+                    processjobs(filesToProcess, maximumnumberofthreadsallowed);
+                }
             }
         }
 
@@ -450,7 +457,7 @@ namespace msDorralioRender
             try
             {
                 // The timer is paused while scanning so a slow directory listing does not overlap
-                // the next tick; finally always turns it back on.
+                // the next tick; finally turns it back on unless the service stopped or paused.
                 StopTimer();
                 DirectoryInfo myRootFolder = new DirectoryInfo(foldertoobserve);
                 if (inputdirectory != null)
@@ -474,13 +481,16 @@ namespace msDorralioRender
 
 
             }
-            catch (System.Exception)
+            catch (System.Exception eX)
             {
-                // do nothing
+                Logger.Error(eX, "rebuildjobs");
             }
             finally
             {
-                StartTimer();
+                if (running)
+                {
+                    StartTimer();
+                }
             }
             return filesToProcess;
         }
@@ -508,6 +518,7 @@ namespace msDorralioRender
 
                 ObserveFolder(watchfolder);
 
+                running = true;
                 StartTimer();
                 Logger.Info("Service Started.", ServiceName);
             }
@@ -519,6 +530,7 @@ namespace msDorralioRender
 
         protected override void OnStop()
         {
+            running = false;
             StopTimer();
             ObserveFolderStop();
             Logger.Info("Service Stopped.", ServiceName);
@@ -533,6 +545,7 @@ namespace msDorralioRender
         protected override void OnPause()
         {
             base.OnPause();
+            running = false;
             StopTimer();
             Logger.Info("Service Paused.", ServiceName);
         }
@@ -554,6 +567,7 @@ namespace msDorralioRender
             FileUtility.renameworkingfilesbacktooriginal(watchfolder);
             FileUtility.cleanuptempfiles(TempFolderforAdjustment);
 
+            running = true;
             StartTimer();
         }
 

@@ -115,6 +115,7 @@ namespace Aspose.Words.MailMerging
         public string DocumentFieldName { get; internal set; }
         public Document Document { get; internal set; }
         public object FieldValue { get; internal set; }
+        public string Text { get; set; }
     }
 
     public class ImageFieldMergingArgs
@@ -164,8 +165,8 @@ namespace Aspose.Words.MailMerging
         }
 
         /// <summary>
-        /// The callback, where set, gets each field that the document holds first; a field still
-        /// there afterwards takes the value's text.
+        /// The callback, where set, gets each field that the document holds first; then the args'
+        /// Text (the value's text unless the callback changes it) goes in the field's place.
         /// </summary>
         public void Execute(string[] fieldNames, object[] values)
         {
@@ -176,11 +177,12 @@ namespace Aspose.Words.MailMerging
                 {
                     continue;
                 }
+                FieldMergingArgs args = new FieldMergingArgs { DocumentFieldName = field.Groups[1].Value, Document = document, FieldValue = values[i], Text = Convert.ToString(values[i]) };
                 if (FieldMergingCallback != null)
                 {
-                    FieldMergingCallback.FieldMerging(new FieldMergingArgs { DocumentFieldName = field.Groups[1].Value, Document = document, FieldValue = values[i] });
+                    FieldMergingCallback.FieldMerging(args);
                 }
-                document.Text = Merge(document.Text, fieldNames[i], values[i]);
+                document.Text = Field(document.Text, fieldNames[i]).Success ? Merge(document.Text, fieldNames[i], args.Text) : document.Text.Insert(field.Index, args.Text);
             }
         }
     }

@@ -82,6 +82,28 @@ namespace msDorralioRender.Tests
         }
 
         [Fact]
+        public void ResubmittedTicketGetsTheNewResult()
+        {
+            RenderInfoItem ticket = Helpers.Ticket(Out("a.pdf"), "Pdf", In("a.txt"));
+            Assert.Equal("-1", Run(ticket).ResultCde);
+
+            File.WriteAllText(In("a.txt"), "Hello");
+
+            Assert.Equal("0", Run(ticket).ResultCde);
+        }
+
+        [Fact]
+        public void TifTargetTicketSaysWhetherTheTiffWasWritten()
+        {
+            File.WriteAllText(In("a.txt"), "Hello");
+
+            RenderInfoItem result = Run(Helpers.Ticket(Out("result.tif"), "Tif", In("a.txt")));
+
+            // Under Mono the TIFF can't be joined (no SaveAdd), so this takes the failure branch.
+            Assert.Equal(File.Exists(Out("result.tif")) ? "0" : "-1", result.ResultCde);
+        }
+
+        [Fact]
         public void UnreadableTicketGetsACriticalErrorResult()
         {
             File.WriteAllText(In("job.xml"), "<x/>");
