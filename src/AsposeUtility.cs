@@ -216,7 +216,7 @@ namespace msDorralioRender
         {
             try
             {
-                string cppage = renderinfo.CoverPageDetail;
+                string coverpagedetail = renderinfo.CoverPageDetail;
                 Dictionary<string , string> attributes = renderinfo.MailMergeAttributes;
                 XmlWriterSettings settings = new XmlWriterSettings ();
                 settings.Indent = true;
@@ -235,7 +235,7 @@ namespace msDorralioRender
                             // The keys must be valid XML names or the writer throws.
                             writer.WriteAttributeString ( key , value );
                         }
-                        writer.WriteValue ( cppage );
+                        writer.WriteValue ( coverpagedetail );
                         writer.WriteEndElement ();
                     }
                     writer.WriteEndDocument ();
@@ -443,9 +443,9 @@ namespace msDorralioRender
                     throw new ArgumentException ( "Not supported document type " + incomingfullpath );
                 }
                 // Based on the enforced resolution make the image stream
-                TiffManager tiffc = new TiffManager ();
+                TiffManager tiffmanager = new TiffManager ();
                 // The image is resampled to the enforced resolution, not embedded as the raw file.
-                image.ImageInfo.ImageStream = tiffc.getImageStreamFromBitmap ( incomingfullpath , pgInfo );
+                image.ImageInfo.ImageStream = tiffmanager.getImageStreamFromBitmap ( incomingfullpath , pgInfo );
                 section.Paragraphs.Add ( image );
                 pdf.Save ( outgoingfullpath );
             }
@@ -550,8 +550,8 @@ namespace msDorralioRender
                 if ( File.Exists ( inputPdf ) )
                 {
                     converter = new PdfConverter ();
-                    Resolution resolur = new Resolution ( pgInfo.ResolutionHorizontal , pgInfo.ResolutionVertical );
-                    converter.Resolution = resolur;
+                    Resolution resolution = new Resolution ( pgInfo.ResolutionHorizontal , pgInfo.ResolutionVertical );
+                    converter.Resolution = resolution;
                     converter.BindPdf ( inputPdf );
                     converter.DoConvert ();
                     TiffSettings tiffSettings = new TiffSettings ();

@@ -440,14 +440,14 @@ namespace msDorralioRender
                     // Generate 1KB to 10KB file!
                     Random rand = new Random ();
                     int number = rand.Next ( 1000 , 10000 );
-                    var writer1 = new StreamWriter ( new FileStream ( targetfullpath , FileMode.OpenOrCreate , FileAccess.Write ) );
-                    writer1.BaseStream.Seek ( 0 , SeekOrigin.End );
+                    var writer = new StreamWriter ( new FileStream ( targetfullpath , FileMode.OpenOrCreate , FileAccess.Write ) );
+                    writer.BaseStream.Seek ( 0 , SeekOrigin.End );
                     for ( int i = 0; i < number; i++ )
                     {
-                        writer1.WriteLine ( "{0}. {1}\n" , i , message );
+                        writer.WriteLine ( "{0}. {1}\n" , i , message );
                     }
-                    writer1.Flush ();
-                    writer1.Close ();
+                    writer.Flush ();
+                    writer.Close ();
                 }
                 else
                 {
@@ -516,10 +516,10 @@ namespace msDorralioRender
                     {
                         newEV = EncoderValue.CompressionNone;
                     }
-                    using ( TiffManager cc = new TiffManager ( sourcetif ) )
+                    using ( TiffManager tiffmanager = new TiffManager ( sourcetif ) )
                     {
-                        cc.TempWorkingDir = outputfolder;
-                        cc.ConvertTiffFormat ( newsource , newEV , pi , heartbeatfilename );
+                        tiffmanager.TempWorkingDir = outputfolder;
+                        tiffmanager.ConvertTiffFormat ( newsource , newEV , pi , heartbeatfilename );
                     }
                     File.Delete ( sourcetif );
                     // Clears the target's name first, since renamefile will not overwrite.

@@ -100,7 +100,7 @@ namespace msDorralioRender
                 this.SQLEventId = inputXml.GetElementsByTagName("SQLEventId")[0].InnerText;
 
                 XmlNodeList childNodeList;
-                string paperSize, clrDepth;
+                string compression, clrDepth;
                 // File names are kept in document order, and Save writes them back in that same
                 // order.
                 foreach (XmlNode nodeDetail in inputXml.GetElementsByTagName("OrigFileNames")[0].ChildNodes)
@@ -143,8 +143,8 @@ namespace msDorralioRender
                 // PDF rendering uses the horizontal TIFF resolution, so a ticket at 200x100 dpi
                 // renders the PDF at 200.
                 this.Page.ResolutionPdf = this.Page.ResolutionHorizontal;
-                paperSize = childNodeList[8].InnerText;
-                this.Page.setCompression(paperSize);
+                compression = childNodeList[8].InnerText;
+                this.Page.setCompression(compression);
                 clrDepth = childNodeList[9].InnerText;
                 this.Page.setColorDepth(clrDepth);
 

@@ -191,42 +191,42 @@ namespace msDorralioRender
         // Determine the minimum thread count
         public static int determineMinThreadCount()
         {
-            int mintreadcount = MINIMUM_THREAD_COUNT;
-            string mintreadcountstr = System.Configuration.ConfigurationManager.AppSettings["MinThreadCount"];
-            if (!String.IsNullOrEmpty(mintreadcountstr))
+            int minthreadcount = MINIMUM_THREAD_COUNT;
+            string minthreadcountstr = System.Configuration.ConfigurationManager.AppSettings["MinThreadCount"];
+            if (!String.IsNullOrEmpty(minthreadcountstr))
             {
                 try
                 {
-                    mintreadcount = int.Parse(mintreadcountstr);
+                    minthreadcount = int.Parse(minthreadcountstr);
                     // Zero, negative or unparsable values fall back to 1.
-                    if (mintreadcount <= 0)
-                        mintreadcount = MINIMUM_THREAD_COUNT;
+                    if (minthreadcount <= 0)
+                        minthreadcount = MINIMUM_THREAD_COUNT;
                 }
                 catch (Exception)
                 {
                 }
             }
-            return mintreadcount;
+            return minthreadcount;
         }
 
         // Determine the maximum thread count
         public static int determineMaxThreadCount()
         {
-            int maxtreadcount = MAXIMUM_THREAD_COUNT;
-            string icrsrvcmfoldermaxthreadnumberstr = System.Configuration.ConfigurationManager.AppSettings["MaxThreadCount"];
-            if (!String.IsNullOrEmpty(icrsrvcmfoldermaxthreadnumberstr))
+            int maxthreadcount = MAXIMUM_THREAD_COUNT;
+            string maxthreadcountstr = System.Configuration.ConfigurationManager.AppSettings["MaxThreadCount"];
+            if (!String.IsNullOrEmpty(maxthreadcountstr))
             {
                 try
                 {
-                    maxtreadcount = int.Parse(icrsrvcmfoldermaxthreadnumberstr);
-                    if (maxtreadcount <= 0)
-                        maxtreadcount = MAXIMUM_THREAD_COUNT;
+                    maxthreadcount = int.Parse(maxthreadcountstr);
+                    if (maxthreadcount <= 0)
+                        maxthreadcount = MAXIMUM_THREAD_COUNT;
                 }
                 catch (Exception)
                 {
                 }
             }
-            return maxtreadcount;
+            return maxthreadcount;
         }
         public int determinetimeout()
         {
@@ -581,7 +581,7 @@ namespace msDorralioRender
             fileSystemWatcher1.Created += new FileSystemEventHandler(OnFileSystemCreated);
             fileSystemWatcher1.Deleted += new FileSystemEventHandler(OnFileSystemDeleted);
             fileSystemWatcher1.Renamed += new RenamedEventHandler(OnFileSystemRenamed);
-            fileSystemWatcher1.Error += new ErrorEventHandler(MyErrorMethod);
+            fileSystemWatcher1.Error += new ErrorEventHandler(OnFileSystemError);
             
             fileSystemWatcher1.EnableRaisingEvents = true;
         }
@@ -593,7 +593,7 @@ namespace msDorralioRender
             fileSystemWatcher1.Created -= new FileSystemEventHandler(OnFileSystemCreated);
             fileSystemWatcher1.Deleted -= new FileSystemEventHandler(OnFileSystemDeleted);
             fileSystemWatcher1.Renamed -= new RenamedEventHandler(OnFileSystemRenamed);
-            fileSystemWatcher1.Error -= new ErrorEventHandler(MyErrorMethod);
+            fileSystemWatcher1.Error -= new ErrorEventHandler(OnFileSystemError);
 
             fileSystemWatcher1.EnableRaisingEvents = false;
         }
@@ -609,7 +609,7 @@ namespace msDorralioRender
             Logger.Info("File: " + e.FullPath + " " + e.ChangeType, ServiceName);
         }
 
-        private void MyErrorMethod(object sender, ErrorEventArgs e)
+        private void OnFileSystemError(object sender, ErrorEventArgs e)
         {
             Logger.Error("Error= " + e.ToString(), ServiceName);
         }
