@@ -85,22 +85,19 @@ namespace msDorralioRender
             {
                 FrameDimension m_objDim = new FrameDimension(this.image.FrameDimensionsList[0]);
                 System.Drawing.Imaging.Encoder enc = System.Drawing.Imaging.Encoder.Compression;
-                int count = 0;
                 for (int loop = 0; loop < this._PageNumber; loop++)
                 {
                     // Each page is saved separately, so the heartbeat is pulsed per page to show
                     // progress on long documents.
                     Heartbeat.pulse(heartbeatfilename);
-                    // count and loop advance together, so frame N is saved to the file with suffix
-                    // N.
-                    this.image.SelectActiveFrame(m_objDim, count);
+                    // Frame N is saved to the file with suffix N.
+                    this.image.SelectActiveFrame(m_objDim, loop);
                     EncoderParameters myEncodeParms = new EncoderParameters(1);
                     myEncodeParms.Param[0] = new EncoderParameter(enc, (long)format);
                     ImageCodecInfo codeInfo = GetEncoderInfo("image/tiff");
                     string fileNameAfterSplit = string.Format("{0}{1}.TIF", fileNameStartWith, loop.ToString());
                     image.Save(fileNameAfterSplit, codeInfo, myEncodeParms);
                     imageFiles.Add(fileNameAfterSplit);
-                    count++;
                 }
             }
             catch (Exception)

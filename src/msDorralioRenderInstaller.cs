@@ -49,7 +49,7 @@ namespace msDorralioRender
                     Console.WriteLine("Uninstalling");
                     try
                     {
-                        ti.Uninstall(null); ;
+                        ti.Uninstall(null);
                     }
                     catch (InstallException iex)
                     {
